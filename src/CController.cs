@@ -2,7 +2,7 @@
  * Keeps one CKeyStatus per player slot and refreshes them all when Update is called once per
  * frame. The static constructor runs on first use of the class. It checks which of the four
  * gamepads are connected at that moment and binds slot i to pad i, or to NOTHING if that pad is
- * absent.
+ * absent; slot 0 then takes the keyboard, so player one can always play.
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -34,7 +34,7 @@ namespace Gauntlet
 
 
 			// pd advances in both branches, so a slot index always equals its pad's PlayerIndex. A
-			// pad missing at this point stays NOTHING for that slot. The four fixed blocks write
+			// pad missing at this point leaves that slot NOTHING, or KEYBOARD for slot 0. The four fixed blocks write
 			// slots 0 to 3, so iMaxPlayer must be at least 4.
 			int pd = 0;
 			GamePadState state;
@@ -50,7 +50,7 @@ namespace Gauntlet
 			}
 			else
 			{
-				key[pd].Device = CTRL_DEVICE.NOTHING;
+				key[pd].Device = CTRL_DEVICE.KEYBOARD;
 				pd++;
 			}
 

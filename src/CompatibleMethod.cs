@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
@@ -36,5 +37,16 @@ namespace Gauntlet
         None = 0,
         PositiveSign = 1,
         NumberGroup = 2,
+    }
+
+    public static class StringBuilderExtensions
+    {
+        /// <summary>
+        /// Appends the number in decimal digits, as AppendNumberOptions.None formats it.
+        /// </summary>
+        public static StringBuilder AppendNumber(this StringBuilder builder, int number)
+        {
+            return builder.Append(number);
+        }
     }
 }

@@ -103,7 +103,7 @@ namespace Gauntlet
                 {
                     break;
                 }
-                if (tmp.type == Figure.FIGURE_TYPE.PLAYER)
+                if (tmp.type == Figure.FIGURE_TYPE.HERO)
                 {
                     cnt++;
                 }

@@ -1,0 +1,74 @@
+/*
+ * Starts the real MyGame as Program.Main does and runs it frame by frame (RunOneFrame) on the
+ * test's thread, under Xvfb. Keys are held through MonoGame's own keyboard list, so input goes the
+ * whole way through CController and CKeyStatus. MonoGame allows one game per process: tests/run
+ * runs each test of namespace Gauntlet.Tests.Game in a process of its own.
+ */
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+
+namespace Gauntlet.Tests
+{
+    public static class GameHarness
+    {
+        public static void Run(Action<MyGame> body)
+        {
+            using (Program.game = new MyGame())
+            {
+                Program.game.RunOneFrame();
+                body(Program.game);
+            }
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                Program.game.RunOneFrame();
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after max frames.</summary>
+        public static void Until(Func<bool> condition, int max = 2000)
+        {
+            for (int i = 0; !condition(); i++)
+            {
+                if (i == max)
+                {
+                    throw new TimeoutException("condition not met in " + max + " frames");
+                }
+                Program.game.RunOneFrame();
+            }
+        }
+
+        /// <summary>Holds exactly these keys from now on (none releases all).</summary>
+        public static void Hold(params Keys[] keys)
+        {
+            var list = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (list == null)
+            {
+                list = new List<Keys>();
+                typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, list);
+            }
+            list.Clear();
+            list.AddRange(keys);
+        }
+
+        /// <summary>Presses the keys for two frames, then releases them for two.</summary>
+        public static void Press(params Keys[] keys)
+        {
+            Hold(keys);
+            Frames(2);
+            Hold();
+            Frames(2);
+        }
+
+        /// <summary>Switches the store stand-in to paid: test code only.</summary>
+        public static void SetPaid()
+        {
+            typeof(Microsoft.Xna.Framework.GamerServices.Guide).GetField("trialMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+    }
+}
