@@ -6,7 +6,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Xunit;
 
-namespace Gauntlet.Tests
+namespace Gauntlet.Tests.Game
 {
     public class MapManageTests
     {
