@@ -249,15 +249,16 @@ namespace Gauntlet
 
             // Colour buffer the whole 3D pass renders into, with 2x multisampling. DiscardContents
             // means its pixels are not kept once it is bound again, so it is read as a texture
-            // right after being unbound.
-            BackTarget = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH, SCREEN_HEIGHT, false, SurfaceFormat.Rgba1010102, DepthFormat.Depth24, 2, RenderTargetUsage.DiscardContents);
+            // right after being unbound. Color rather than Rgba1010102, which MonoGame's OpenGL
+            // backend creates as an integer texture that samples black.
+            BackTarget = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH, SCREEN_HEIGHT, false, SurfaceFormat.Color, DepthFormat.Depth24, 2, RenderTargetUsage.DiscardContents);
 
 
             // Bloom chain at half, quarter and eighth size. At 1040 by 608 these are 520 by 304,
             // 260 by 152 and 130 by 76, with integer division dropping any remainder.
-            BloomTarget1 = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH / 2, SCREEN_HEIGHT / 2, false, SurfaceFormat.Rgba1010102, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
-            BloomTarget2 = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH / 4, SCREEN_HEIGHT / 4, false, SurfaceFormat.Rgba1010102, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
-            BloomTarget3 = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH / 8, SCREEN_HEIGHT / 8, false, SurfaceFormat.Rgba1010102, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
+            BloomTarget1 = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH / 2, SCREEN_HEIGHT / 2, false, SurfaceFormat.Color, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
+            BloomTarget2 = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH / 4, SCREEN_HEIGHT / 4, false, SurfaceFormat.Color, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
+            BloomTarget3 = new RenderTarget2D(graphics.GraphicsDevice, SCREEN_WIDTH / 8, SCREEN_HEIGHT / 8, false, SurfaceFormat.Color, DepthFormat.Depth24, 0, RenderTargetUsage.DiscardContents);
             BloomTargets[0] = BloomTarget1;
             BloomTargets[1] = BloomTarget2;
             BloomTargets[2] = BloomTarget3;

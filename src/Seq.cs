@@ -1,6 +1,7 @@
 /*
- * Base class for game screens built on Game. Public wrappers let another object run a screen's
- * protected LoadContent, Update and Draw, and empty virtual hooks are left for subclasses.
+ * Base class for game screens. Public wrappers let another object run a screen's protected
+ * LoadContent, Update and Draw, and empty virtual hooks are left for subclasses. A screen is not a
+ * Game of its own: on MonoGame every Game opens a window, and the game's window then stays blank.
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -8,8 +9,17 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Gauntlet
 {
-    public class Seq : Game
+    public class Seq
     {
+        protected virtual void LoadContent()
+        {
+        }
+        protected virtual void Update(GameTime gameTime)
+        {
+        }
+        protected virtual void Draw(GameTime gameTime)
+        {
+        }
         public void LoadContents()
         {
             LoadContent();
