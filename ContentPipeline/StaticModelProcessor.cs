@@ -18,6 +18,10 @@ namespace Gauntlet.ContentPipeline
             result.Textures["Texture"] = context.BuildAsset<TextureContent, TextureContent>(
                 new ExternalReference<TextureContent>("blank.png", context.SourceIdentity),
                 "TextureProcessor", null, "TextureImporter", "fbx/blank");
+            // a flat normal map: the lit techniques read NormalMap, which nothing else sets for static models
+            result.Textures["NormalMap"] = context.BuildAsset<TextureContent, TextureContent>(
+                new ExternalReference<TextureContent>("../texture/nonormal.png", context.SourceIdentity),
+                "TextureProcessor", null, "TextureImporter", "fbx/nonormal");
             return result;
         }
     }

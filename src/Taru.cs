@@ -57,7 +57,7 @@ namespace Gauntlet
         /// </summary>
         SkinnedModel.ANMTBL[] Anm = new SkinnedModel.ANMTBL[]
 			{
-				new SkinnedModel.ANMTBL(1.0f, 16.0f, 1.0f),
+				new SkinnedModel.ANMTBL(1.0f, 16.0f, -1.0f),
 			};
 
         // コンストラクタ

@@ -22,12 +22,28 @@ namespace Gauntlet.Tests
             }
         }
 
-        public static void Frames(int n)
+        /// <summary>Runs n frames of one update each; undrawn ones are quicker (llvmpipe is slow).</summary>
+        public static void Frames(int n, bool draw = true)
         {
             for (int i = 0; i < n; i++)
             {
+                OneStep();
+                if (!draw)
+                {
+                    Program.game.SuppressDraw();
+                }
                 Program.game.RunOneFrame();
             }
+        }
+
+        // MonoGame's Tick catches up on real time with several updates when a frame is slow: a
+        // stopped clock with one step of time due makes each frame exactly one update.
+        static void OneStep()
+        {
+            var f = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(Microsoft.Xna.Framework.Game).GetField("_gameTimer", f).SetValue(Program.game, new System.Diagnostics.Stopwatch());
+            typeof(Microsoft.Xna.Framework.Game).GetField("_previousTicks", f).SetValue(Program.game, 0L);
+            typeof(Microsoft.Xna.Framework.Game).GetField("_accumulatedElapsedTime", f).SetValue(Program.game, Program.game.TargetElapsedTime);
         }
 
         /// <summary>Runs frames until the condition holds; fails after max frames.</summary>
@@ -39,6 +55,7 @@ namespace Gauntlet.Tests
                 {
                     throw new TimeoutException("condition not met in " + max + " frames");
                 }
+                OneStep();
                 Program.game.RunOneFrame();
             }
         }
