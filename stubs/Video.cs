@@ -1,6 +1,6 @@
 /*
  * Stand-in for XNA's Video and VideoPlayer (MonoGame's throw NotImplementedException on DesktopGL,
- * and nothing here decodes video): a video is one blank frame of its size, read from the
+ * and nothing here decodes video): a video is one blank white frame of its size, read from the
  * placeholder content that ContentPipeline's VideoSizeWriter writes; the player shows that frame.
  */
 using System;
@@ -43,7 +43,9 @@ namespace Gauntlet
             GraphicsDevice device = ((IGraphicsDeviceService)input.ContentManager.ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;
             int width = input.ReadInt32(), height = input.ReadInt32();
             Video video = new Video { Frame = new Texture2D(device, width, height) };
-            video.Frame.SetData(new Color[width * height]);
+            Color[] blank = new Color[width * height];
+            Array.Fill(blank, Color.White);
+            video.Frame.SetData(blank);
             return video;
         }
     }
