@@ -46,6 +46,23 @@ namespace Gauntlet.Tests
             typeof(Microsoft.Xna.Framework.Game).GetField("_accumulatedElapsedTime", f).SetValue(Program.game, Program.game.TargetElapsedTime);
         }
 
+        /// <summary>
+        /// Goes into the stage of MainGame.stage_num as the title menu does, with fixed random numbers;
+        /// waits out the 180-frame start picture (its last frame drawn) unless told not to.
+        /// </summary>
+        public static void EnterStage(bool wait = true)
+        {
+            MyGame.MainSeq = new MainGame();
+            MyGame.MainSeq.LoadContents();
+            MyGame.rand = new Random(1);
+            Particle.rand = new Random(1);
+            if (wait)
+            {
+                Frames(179, false);
+                Frames(1);
+            }
+        }
+
         /// <summary>Runs frames until the condition holds; fails after max frames.</summary>
         public static void Until(Func<bool> condition, int max = 2000)
         {

@@ -18,12 +18,7 @@ namespace Gauntlet.Tests.Game
     {
         static void Stage()
         {
-            MyGame.MainSeq = new MainGame();
-            MyGame.MainSeq.LoadContents();
-            MyGame.rand = new Random(1);
-            Particle.rand = new Random(1);
-            Frames(179, false);
-            Frames(1);
+            EnterStage();
             Assert.Equal(MainGame.MAINGAME_STATE.MAIN_GAME, MainGame.state);
         }
 
@@ -124,8 +119,7 @@ namespace Gauntlet.Tests.Game
         {
             GameHarness.Run(game =>
             {
-                MyGame.MainSeq = new MainGame();
-                MyGame.MainSeq.LoadContents();
+                EnterStage(false);
                 for (int i = 0; i <= 10000; i++)
                     ParticleManage.AddExplosion(Vector3.One);
                 Assert.Equal(10000, ParticleManage.ParticleMax);

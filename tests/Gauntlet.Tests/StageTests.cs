@@ -17,15 +17,6 @@ namespace Gauntlet.Tests.Game
     {
         static Hero H => MainGame.Hero;
 
-        // Goes into stage 1 (map 3) as the title menu does; waits out the start picture unless told not to.
-        static void Enter(bool wait = true)
-        {
-            MyGame.MainSeq = new MainGame();
-            MyGame.MainSeq.LoadContents();
-            MyGame.rand = new Random(1);
-            if (wait) Frames(180, false);
-        }
-
         // Steps the hero once to the left, where the first Thug's walk target lies; gives the way he now faces.
         static Vector3 Face()
         {
@@ -57,7 +48,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter(false);
+                EnterStage(false);
                 Frames(179, false);
                 Assert.Equal(MainGame.MAINGAME_STATE.START_WAIT, MainGame.state);
                 Assert.Null(MyGame.BGMCue);
@@ -98,7 +89,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Vector3 d = Face();
                 Enemy1 e = Put(Thug, d, 0.6f);
                 Press(Keys.X);
@@ -140,7 +131,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Vector3 d = Face();
                 Enemy1 e = Put(Thug, d, 0.6f);
                 Hold(Keys.Left);
@@ -163,7 +154,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Enemy[] foes = MainGame.EnemyList.OfType<Enemy>().Where(f => !f.boss_flag).Take(4).ToArray();
                 for (int i = 0; i < 4; i++)
                 {
@@ -185,7 +176,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Vector3 d = Face();
                 Taru[] t = MainGame.EnemyList.OfType<Taru>().ToArray();
                 Put(t[0], d, 0.4f);
@@ -212,7 +203,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Vector3 d = Face();
                 Enemy[] foes = MainGame.EnemyList.OfType<Enemy>().Where(f => !f.boss_flag).ToArray();
                 Enemy boss = MainGame.EnemyList.OfType<Enemy>().Single(f => f.boss_flag);
@@ -248,7 +239,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Enemy1 e = Thug;
                 e.pos = H.pos + new Vector3(3, 0, 0);
                 ShotManage.Init();
@@ -274,7 +265,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Enemy[] e = MainGame.EnemyList.OfType<Enemy>().Take(3).ToArray();
                 Taru[] t = MainGame.EnemyList.OfType<Taru>().ToArray();
                 Vector3 x = new Vector3(1, 0, 0);
@@ -317,7 +308,7 @@ namespace Gauntlet.Tests.Game
         {
             Run(game =>
             {
-                Enter();
+                EnterStage();
                 Assert.Equal(7, FigureManage.CountEnemy());
                 Enemy[] foes = MainGame.EnemyList.OfType<Enemy>().Where(f => !f.boss_flag).ToArray();
                 foes[0].delete_flag = foes[1].delete_flag = foes[6].delete_flag = true;
