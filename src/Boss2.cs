@@ -291,7 +291,7 @@ namespace Gauntlet
                     {
                         pos.Y = hight;
                         state =  ENEMY_STATE.WALK;	//歩き中
-                        animationPlayer.Jump(Anm[(int)Boss2_ANM.DEFAULT]);		//アニメーションを再開
+                        animationPlayer.Jump(Anm[(int)Boss2_ANM.WALK]);		//アニメーションを再開
                     }
                     break;
 
@@ -353,7 +353,7 @@ namespace Gauntlet
                 animationPlayer.Jump(Anm[(int)Boss2_ANM.DAMAGE_BIG]);		//アニメーションを再開
                 MyGame.PlaySE1("naguru");
 
-                ParticleManage.AddExplosion(pos + new Vector3(0, shot.pos.Y, 0));
+                ParticleManage.AddExplosion(new Vector3(pos.X, shot.pos.Y, pos.Z));
 
               
 

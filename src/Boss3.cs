@@ -288,7 +288,7 @@ namespace Gauntlet{
 				{
 					pos.Y = h;
 					state = ENEMY_STATE.WALK;
-					animationPlayer.Jump(Anm[(int)Boss3_ANM.DEFAULT]);
+					animationPlayer.Jump(Anm[(int)Boss3_ANM.WALK]);
 				}
 				break;
 			default:
@@ -341,7 +341,7 @@ namespace Gauntlet{
 				animationPlayer.Jump(Anm[(int)Boss3_ANM.DAMAGE_BIG]);
 
 				MyGame.PlaySE1("naguru");
-				ParticleManage.AddExplosion(pos + new Vector3(0,shot.pos.Y,0));
+				ParticleManage.AddExplosion(new Vector3(pos.X, shot.pos.Y, pos.Z));
 			}
 			else if (shot.shot_type == Shot.SHOT_TYPE.SMALL)
 			{

@@ -387,7 +387,7 @@ namespace Gauntlet
             vpos.Y = 0.12f;
             animationPlayer.Jump(Anm[(int)ENEMY_ANM.DAMAGE_BIG]);
             MyGame.PlaySE1("naguru");
-            ParticleManage.AddExplosion(this.pos + new Vector3(0,shot.pos.Y,0));
+            ParticleManage.AddExplosion(new Vector3(this.pos.X, shot.pos.Y, this.pos.Z));
         }
 
         public override void GetDamage(Shot shot)
@@ -419,7 +419,7 @@ namespace Gauntlet
                 vpos.Y = 0.12f;
                 animationPlayer.Jump(Anm[(int)ENEMY_ANM.DAMAGE_BIG]);
                 MyGame.PlaySE1("naguru");
-                ParticleManage.AddExplosion(this.pos + new Vector3(0, shot.pos.Y, 0));
+                ParticleManage.AddExplosion(new Vector3(this.pos.X, shot.pos.Y, this.pos.Z));
             }
             else if (shot.shot_type == Shot.SHOT_TYPE.SMALL)
             {

@@ -273,7 +273,7 @@ namespace Gauntlet
 				this.vpos.Y=0.12f;
 				this.animationPlayer.Jump(Anm[(int)ENEMY1_ANM.DAMAGE_BIG]);
 			    MyGame.PlaySE1("naguru");
-			    ParticleManage.AddExplosion(pos+new Vector3(0.0f,shot.pos.Y,0.0f));
+			    ParticleManage.AddExplosion(new Vector3(pos.X, shot.pos.Y, pos.Z));
 			}else if(shot.shot_type==Shot.SHOT_TYPE.SMALL){
 				if(state!=ENEMY_STATE.DAMAGE_FUTTOBI){
 					this.state=ENEMY_STATE.DAMAGE_SMALL;

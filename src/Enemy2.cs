@@ -307,7 +307,7 @@ namespace Gauntlet
                 vpos.Y = 0.12f;
                 animationPlayer.Jump(Anm[(int)ENEMY2_ANM.DAMAGE_BIG]);
                 MyGame.PlaySE1("naguru");
-                ParticleManage.AddExplosion(pos + new Vector3(0, shot.pos.Y, 0));
+                ParticleManage.AddExplosion(new Vector3(pos.X, shot.pos.Y, pos.Z));
                 return;
             }
             if (shot.shot_type == Shot.SHOT_TYPE.SMALL)

@@ -370,7 +370,7 @@ namespace Gauntlet
                 animationPlayer.Jump(Anm[(int)ENEMY3_ANM.DAMAGE_BIG]);
 
                 MyGame.PlaySE1("naguru");
-                ParticleManage.AddExplosion( pos + new Vector3( 0.0f, shot.pos.Y, 0.0f ) ) ;
+                ParticleManage.AddExplosion( new Vector3(pos.X, shot.pos.Y, pos.Z) ) ;
             }
             else if (shot.shot_type == Shot.SHOT_TYPE.SMALL)
             {

@@ -113,7 +113,7 @@ namespace Gauntlet
 
             sword_model = Program.game.Content.Load<Model>("fbx\\\\taru_nm");
 
-            rot.Y = -90;
+            rot.Y = MathHelper.ToRadians(-90);
 
             state = HERO_STATE.STOP;
             life = 300;
@@ -427,6 +427,9 @@ namespace Gauntlet
         //つかめるか判定
         void TsukamiCheck()
         {
+            // Walk may have just started an attack or a jump; that move stands.
+            if (state != HERO_STATE.STOP && state != HERO_STATE.WALK && state != HERO_STATE.RUN) return;
+
             //敵とあたった時は――
             foreach (Figure f in MainGame.EnemyList)
             {

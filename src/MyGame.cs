@@ -173,7 +173,7 @@ namespace Gauntlet
             soundBank.PlayCue(name);
         }
         public static void LoadSE(String name) {
-            soundBank.GetCue(name);
+            soundBank.GetCue(name).Dispose();
         }
 
         public static void PlaySE1(String name)

@@ -119,7 +119,7 @@ namespace Gauntlet
 				vpos.Y = 1.0f*rand.Next(1000)/10000*0.95f + 0.001f;
 				tex = water_tex;
 				this.pos = pos;
-				pos += vpos;
+				this.pos += vpos;
                 alpha = 1.0f;
                 scale = 10;
 				col = Color.DarkGray;

@@ -268,6 +268,7 @@ namespace Gauntlet
                 if (particles[indexs[i]].Update(gameTime) == true)
                 {
                     Delete(i);
+                    i--;
                 }
            }
         }

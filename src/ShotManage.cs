@@ -68,6 +68,7 @@ namespace Gauntlet
                 if (Shots[index].Update( gameTime ))
                 {
                     Delete( i );
+                    --i;
                 }
             }
         }
