@@ -11,7 +11,7 @@ namespace Gauntlet
 
     public class Howtoplay : Seq
     {
-        private Texture2D credit_tex;
+        private Texture2D howtoplay_tex;
         private HOWTOPLAY_STATE state;
 
         protected override void LoadContent()
@@ -20,7 +20,7 @@ namespace Gauntlet
             MeterManage.DeleteAll();
             PEmitterManage.DeleteAll();
             ParticleManage.DeleteAll();
-            this.credit_tex = Program.game.Content.Load<Texture2D>(@"texture\HowToPlay");
+            this.howtoplay_tex = Program.game.Content.Load<Texture2D>(@"texture\HowToPlay");
             MyGame.ScreenFade = 1f;
             this.state = HOWTOPLAY_STATE.MAIN;
         }
@@ -50,7 +50,7 @@ namespace Gauntlet
             switch (this.state)
             {
                 case HOWTOPLAY_STATE.MAIN:
-                    MyGame.spriteBatch.Draw(this.credit_tex, new Rectangle(0, 0, MyGame.SCREEN_WIDTH, MyGame.SCREEN_HEIGHT), new Color(0x80, 0x80, 0x80));
+                    MyGame.spriteBatch.Draw(this.howtoplay_tex, new Rectangle(0, 0, MyGame.SCREEN_WIDTH, MyGame.SCREEN_HEIGHT), new Color(0x80, 0x80, 0x80));
                     break;
             }
         }

@@ -15,7 +15,7 @@ namespace Gauntlet
     {
         public static List<Figure> EnemyList = new List<Figure>();
         public static List<Figure> EnemyShotList = new List<Figure>();
-        public static MainGame.MAINGAME_STATE state;
+        public static MAINGAME_STATE state;
         public static Hero Hero;
         public static int stage_num = 1;
         public static int score = 0;
@@ -34,9 +34,9 @@ namespace Gauntlet
             EnemyList.Clear();
             EnemyShotList.Clear();
             MapManager = new MapManage(this.stage_num_tbl[stage_num]);
-            Vector3 vector;
+            Vector3 normal;
             Vector3 pos = new Vector3(0f, 0f, 0f);
-            pos.Y = MapManage.HeightCheck(pos, out vector);
+            pos.Y = MapManage.HeightCheck(pos, out normal);
             Hero = new Hero(pos);
             ShotManage.Init();
             hero_meter = new Meter("1P Haggar", Meter.METER_KIND.HERO);
@@ -55,7 +55,7 @@ namespace Gauntlet
             this.stage_start_tex[5] = Program.game.Content.Load<Texture2D>(@"texture\StageStart6");
             this.stage_clear_tex = Program.game.Content.Load<Texture2D>(@"texture\StageClear");
             counter = 180;
-            state = MainGame.MAINGAME_STATE.START_WAIT;
+            state = MAINGAME_STATE.START_WAIT;
             this.CameraInit();
             MyGame.StopBGM();
         }
@@ -63,24 +63,24 @@ namespace Gauntlet
         public static void StageClear()
         {
             counter = 180;
-            state = MainGame.MAINGAME_STATE.END_WAIT;
+            state = MAINGAME_STATE.END_WAIT;
         }
 
         protected override void Update(GameTime gameTime)
         {
             switch (state)
             {
-                case MainGame.MAINGAME_STATE.START_WAIT:
+                case MAINGAME_STATE.START_WAIT:
                     counter--;
                     if (counter == 0)
                     {
-                        state = MainGame.MAINGAME_STATE.MAIN_GAME;
-                        string[] textArray1 = new string[] { "", "rusted_bash", "blood", "motome", "kurikaesu", "dance", "rock" };
-                        MyGame.PlayBGM(textArray1[this.stage_num_tbl[stage_num]]);
+                        state = MAINGAME_STATE.MAIN_GAME;
+                        string[] bgm_names = new string[] { "", "rusted_bash", "blood", "motome", "kurikaesu", "dance", "rock" };
+                        MyGame.PlayBGM(bgm_names[this.stage_num_tbl[stage_num]]);
                     }
                     break;
 
-                case MainGame.MAINGAME_STATE.END_WAIT:
+                case MAINGAME_STATE.END_WAIT:
                     counter--;
                     if (counter == 0)
                     {
@@ -116,10 +116,8 @@ namespace Gauntlet
             ShotManage.HitCheckEnemyFuttobiTaru();
             ShotManage.HitCheckEnemyFuttobiEnemy();
             ShotManage.HitCheckHeroFuttobiTaru();
-            GraphicsDevice graphicsDevice = MyGame.graphics.GraphicsDevice;
-            float num = ((float) graphicsDevice.Viewport.Width) / ((float) graphicsDevice.Viewport.Height);
-            Vector3 vector = new Vector3(Hero.pos.X, Hero.pos.Y, Hero.pos.Z);
-            MyGame.ShadowView = (Matrix.CreateTranslation(0f, 0f, 0f) * Matrix.CreateLookAt(vector + new Vector3(20f, 20f, 20f), vector, Vector3.Up));
+            Vector3 target = new Vector3(Hero.pos.X, Hero.pos.Y, Hero.pos.Z);
+            MyGame.ShadowView = (Matrix.CreateTranslation(0f, 0f, 0f) * Matrix.CreateLookAt(target + new Vector3(20f, 20f, 20f), target, Vector3.Up));
             MyGame.ShadowProjections[0] = Matrix.CreateOrthographic(3f, 3f, -200f, 200f);
             MyGame.ShadowProjections[1] = Matrix.CreateOrthographic(10f, 10f, -200f, 200f);
             MyGame.ShadowProjections[2] = Matrix.CreateOrthographic(40f, 40f, -200f, 200f);
@@ -134,17 +132,17 @@ namespace Gauntlet
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice graphicsDevice = MyGame.graphics.GraphicsDevice;
-            float num = ((float) graphicsDevice.Viewport.Width) / ((float) graphicsDevice.Viewport.Height);
-            Vector3 vector = new Vector3(Hero.pos.X, Hero.pos.Y, Hero.pos.Z);
+            float aspectRatio = (float) graphicsDevice.Viewport.Width / graphicsDevice.Viewport.Height;
+            Vector3 target = new Vector3(Hero.pos.X, Hero.pos.Y, Hero.pos.Z);
             Vector3 position = new Vector3(0f, 0f, MyGame.cameraDistance);
             Matrix matrix = ((Matrix.CreateTranslation(0f, 0f, 0f) * Matrix.CreateRotationX(MathHelper.ToRadians(MyGame.cameraArc))) * Matrix.CreateRotationY(MathHelper.ToRadians(MyGame.cameraRotation)));
             position = Vector3.Transform(position, matrix);
-            position += vector;
+            position += target;
             MyGame.cameraPos = position;
-            MyGame.cameraFoward = vector - position;
+            MyGame.cameraFoward = target - position;
             MyGame.cameraFoward.Normalize();
-            MyGame.view = Matrix.CreateLookAt(position, vector + new Vector3(0f, 1f, 0f), Vector3.Up);
-            MyGame.projection = Matrix.CreatePerspectiveFieldOfView(0.7853982f, num, 1f, 10000f);
+            MyGame.view = Matrix.CreateLookAt(position, target + new Vector3(0f, 1f, 0f), Vector3.Up);
+            MyGame.projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, aspectRatio, 1f, 10000f);
         }
 
         public override void SpriteDrawsBefore3D()
@@ -157,11 +155,11 @@ namespace Gauntlet
             MyGame.Message.Append("SCORE ");
             MyGame.Message.AppendNumber(score);
             MyGame.DrawMessage(new Vector2(200f, 88f), MyGame.Message, MyGame.DMStyle.Fat, Color.Yellow);
-            if (state == MainGame.MAINGAME_STATE.START_WAIT)
+            if (state == MAINGAME_STATE.START_WAIT)
             {
                 MyGame.spriteBatch.Draw(this.stage_start_tex[stage_num - 1], new Rectangle(0, 0, MyGame.SCREEN_WIDTH, MyGame.SCREEN_HEIGHT), Color.White);
             }
-            if (state == MainGame.MAINGAME_STATE.END_WAIT)
+            if (state == MAINGAME_STATE.END_WAIT)
             {
                 MyGame.spriteBatch.Draw(this.stage_clear_tex, new Rectangle(0, 0, MyGame.SCREEN_WIDTH, MyGame.SCREEN_HEIGHT), Color.White);
             }
@@ -176,10 +174,10 @@ namespace Gauntlet
 
         private void UpdateCamera(GameTime gameTime)
         {
-            if (state == MainGame.MAINGAME_STATE.MAIN_GAME)
+            if (state == MAINGAME_STATE.MAIN_GAME)
             {
                 float totalMilliseconds = (float) gameTime.ElapsedGameTime.TotalMilliseconds;
-                MyGame.cameraArc -= (CController.key[CController.mainpad].Analog[3] * totalMilliseconds) * 0.25f;
+                MyGame.cameraArc -= (CController.key[CController.mainpad].Analog[(int)CTRL_ANALOG.RY] * totalMilliseconds) * 0.25f;
                 if (MyGame.cameraArc > -10f)
                 {
                     MyGame.cameraArc = -10f;
@@ -188,7 +186,7 @@ namespace Gauntlet
                 {
                     MyGame.cameraArc = -80f;
                 }
-                MyGame.cameraRotation -= (CController.key[CController.mainpad].Analog[2] * totalMilliseconds) * 0.25f;
+                MyGame.cameraRotation -= (CController.key[CController.mainpad].Analog[(int)CTRL_ANALOG.RX] * totalMilliseconds) * 0.25f;
             }
         }
 

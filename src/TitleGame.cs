@@ -46,7 +46,7 @@ namespace Gauntlet
 
                 case TITLE_STATE.COMPANY_LOGO:
                     this.counter++;
-                    if (this.counter > 0xcb)
+                    if (this.counter > 203)
                     {
                         this.videoPlayer.Dispose();
                         this.state = TITLE_STATE.LOADING;
@@ -56,7 +56,7 @@ namespace Gauntlet
                 case TITLE_STATE.LOADING:
                     if ((MyGame.VBlankCnt % 8) == 0)
                     {
-                        switch ((this.ldid++))
+                        switch (this.ldid++)
                         {
                             case 0:
                                 Program.game.Content.Load<Model>(@"fbx\enemy0");
@@ -136,14 +136,14 @@ namespace Gauntlet
                     return;
 
                 case TITLE_STATE.PUSH_START:
-                    int num;
-                    for (num = 0; num < 4; num++)
+                    int pad;
+                    for (pad = 0; pad < 4; pad++)
                     {
-                        if ((CController.key[num].Just & 0x1010) != 0)
+                        if ((CController.key[pad].Just & 0x1010) != 0)
                         {
                             MyGame.soundBank.PlayCue("start_pushed");
                             MyGame.ScreenFade = 0f;
-                            CController.mainpad = num;
+                            CController.mainpad = pad;
                             switch (cur_pos)
                             {
                                 case 0:
@@ -166,16 +166,16 @@ namespace Gauntlet
                             return;
                         }
                     }
-                    for (num = 0; num < 4; num++)
+                    for (pad = 0; pad < 4; pad++)
                     {
-                        if ((CController.key[num].Just & 1) != 0)
+                        if ((CController.key[pad].Just & 1) != 0)
                         {
                             if (cur_pos != 0)
                             {
                                 cur_pos--;
                             }
                         }
-                        else if (((CController.key[num].Just & 2) != 0) && (cur_pos != 2))
+                        else if (((CController.key[pad].Just & 2) != 0) && (cur_pos != 2))
                         {
                             cur_pos++;
                         }
@@ -202,7 +202,7 @@ namespace Gauntlet
 
                 case TITLE_STATE.PUSH_START:
                     MyGame.spriteBatch.Draw(this.title_tex, new Rectangle(0, 0, MyGame.SCREEN_WIDTH, MyGame.SCREEN_HEIGHT), new Color(0x80, 0x80, 0x80));
-                    MyGame.spriteBatch.Draw(this.cur_tex, new Rectangle(0x130, (cur_pos * 0x2e) + 0x19a - 0x20, 0x20, 0x20), new Color(0x80, 0x80, 0x80));
+                    MyGame.spriteBatch.Draw(this.cur_tex, new Rectangle(304, (cur_pos * 46) + 410 - 32, 32, 32), new Color(0x80, 0x80, 0x80));
                     break;
             }
             if (this.state == TITLE_STATE.LOADING)
