@@ -184,7 +184,7 @@ namespace Gauntlet
         //---------------------------------------------------------
         public static void UpdateFigures(GameTime gameTime)
         {
-            Figure tmp = Gauntlet.FigureManage.figure_list;
+            Figure tmp = figure_list;
             while (true)
             {
                 if (tmp == null)
@@ -198,7 +198,7 @@ namespace Gauntlet
         }
         public static void DrawFiguresShadow(int mode)
         {
-            Figure tmp = Gauntlet.FigureManage.figure_list;
+            Figure tmp = figure_list;
             while (true)
             {
                 if (tmp == null)

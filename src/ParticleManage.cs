@@ -111,70 +111,58 @@ namespace Gauntlet
 
         public static void AddExplosion(Vector3 pos)
         {
-            Particle pc1 = pc;
-
             for (int i = 0; i < 1; i++)
             {
-                pc1.Init(Particle.PARTICLE_KIND.FIRE, pos);
+                pc.Init(Particle.PARTICLE_KIND.FIRE, pos);
 
-                Add(ref pc1);
+                Add(ref pc);
             }
         }
 
         public static void AddFlame(Vector3 pos)
         {
-            Particle pc1 = pc;
-
             for (int i = 0; i < 3; i++)
             {
-                pc1.Init(Particle.PARTICLE_KIND.FLAME, pos);
+                pc.Init(Particle.PARTICLE_KIND.FLAME, pos);
 
-                Add(ref pc1);
+                Add(ref pc);
             }
         }
 
         public static void AddSmoke(Vector3 pos)
         {
-            Particle pc1 = pc;
-
             for (int i = 0; i < 1; i++)
             {
-                pc1.Init(Particle.PARTICLE_KIND.SMOKE, pos);
+                pc.Init(Particle.PARTICLE_KIND.SMOKE, pos);
 
-                Add(ref pc1);
+                Add(ref pc);
             }
 
         }
 
         public static void AddWater(Vector3 pos)
         {
-            Particle pc1 = pc;
-
             for (int i = 0; i < 1; i++)
             {
-                pc1.Init(Particle.PARTICLE_KIND.WATER, pos);
+                pc.Init(Particle.PARTICLE_KIND.WATER, pos);
 
-                Add(ref pc1);
+                Add(ref pc);
             }
 
         }
 
         public static void AddStaticFlame(Vector3 pos)
         {
-            Particle pc1 = pc;
+            pc.Init(Particle.PARTICLE_KIND.STATIC_FLAME, pos);
 
-            pc1.Init(Particle.PARTICLE_KIND.STATIC_FLAME, pos);
-
-                Add(ref pc1);
+                Add(ref pc);
         }
 
         public static void AddBurn(Vector3 pos)
         {
-            Particle pc1 = pc;
+            pc.Init(Particle.PARTICLE_KIND.BURN, pos);
 
-            pc1.Init(Particle.PARTICLE_KIND.BURN, pos);
-
-            Add(ref pc1);
+            Add(ref pc);
         }
 
 
@@ -189,10 +177,9 @@ namespace Gauntlet
         //消す
         public static void Delete(int index)
         {
-            int rep = indexs[index];
-            int del = indexs[ParticleMax - 1];
-            indexs[index] = del;
-            indexs[ParticleMax - 1] = rep;
+            int deleted = indexs[index];
+            indexs[index] = indexs[ParticleMax - 1];
+            indexs[ParticleMax - 1] = deleted;
             ParticleMax--;
         }
         public static void Deletes()

@@ -80,10 +80,9 @@ namespace Gauntlet
 
         
         public static void Delete( int index ) {
-            int index1 = indexs[index];
-            int num = indexs[ ShotMax - 1 ];
-            indexs[ index ] = num;
-            indexs[ ShotMax - 1 ] = index1;
+            int deleted = indexs[index];
+            indexs[ index ] = indexs[ ShotMax - 1 ];
+            indexs[ ShotMax - 1 ] = deleted;
             --ShotMax;
         }
 
