@@ -114,7 +114,7 @@ namespace Gauntlet
                 ShotManage.shot.age = 2;
 
                 Vector3 vector = new Vector3(0, 0, 0.3f);
-                vector = Vector3.Transform(vector, Matrix.CreateRotationY(rot.Y - (float)MathHelper.ToRadians(90)));
+                vector = Vector3.Transform(vector, Matrix.CreateRotationY(rot.Y - MathHelper.ToRadians(90)));
                 ShotManage.shot.vpos = vector;
                 ShotManage.shot.pos += ShotManage.shot.vpos;
                 ShotManage.shot.vpos /= 1000.0f;
@@ -140,7 +140,7 @@ namespace Gauntlet
                 ShotManage.shot.age = 17;
 
                 Vector3 vector = new Vector3(0, 0, 0.3f);
-                vector = Vector3.Transform(vector, Matrix.CreateRotationY(rot.Y - (float)MathHelper.ToRadians(90)));
+                vector = Vector3.Transform(vector, Matrix.CreateRotationY(rot.Y - MathHelper.ToRadians(90)));
                 ShotManage.shot.vpos = vector;
                 ShotManage.shot.pos += ShotManage.shot.vpos;
                 ShotManage.shot.vpos /= 10.0f;
@@ -154,8 +154,6 @@ namespace Gauntlet
                 state = ENEMY_STATE.KICK;	//キック中
                 return;
             } 
-
-            return;
         }
 
         //主人公へ向く
@@ -305,7 +303,6 @@ namespace Gauntlet
                     break;
 
             }
-            return;
          }
 
 

@@ -84,15 +84,15 @@ namespace Gauntlet{
 		void Walk()
 		{
 			Vector3 dir=new Vector3();
-			Vector3 takyokuhou = new Vector3();
+			Vector3 target = new Vector3();
 
 			Vector3 pos_old = pos;
 
 			//åã¹ããŒãžã§ã³ã¿ãŒã®æ­¢ãŸãå ŽæèšãçŽããª
-			takyokuhou.X = MainGame.Hero.pos.X-(float)(Math.Sin(MathHelper.ToRadians(id * 10))) * 0.7f;
-			takyokuhou.Z = MainGame.Hero.pos.Z+(float)(Math.Cos(MathHelper.ToRadians(id * 10))) * 0.7f;
+			target.X = MainGame.Hero.pos.X-(float)(Math.Sin(MathHelper.ToRadians(id * 10))) * 0.7f;
+			target.Z = MainGame.Hero.pos.Z+(float)(Math.Cos(MathHelper.ToRadians(id * 10))) * 0.7f;
 
-			dir = takyokuhou - pos;
+			dir = target - pos;
 			dir.Y = 0;
 			dir.Normalize();
 			dir  /= 50.0f;
@@ -142,7 +142,7 @@ namespace Gauntlet{
 				ShotManage.shot.vpos /= 1000;
 				ShotManage.shot.length = 0.5f;
 				ShotManage.shot.power = 5;
-				ShotManage.Add(ref (ShotManage.shot));
+				ShotManage.Add(ref ShotManage.shot);
 				animationPlayer.Jump(Anm[(int)Boss3_ANM.PUNCH+punch_rl]);
 				state = ENEMY_STATE.PUNCH;
 				punch_rl ^= 1;
@@ -167,7 +167,7 @@ namespace Gauntlet{
 				ShotManage.shot.vpos /= 10;
 				ShotManage.shot.length = 1.5f;
 				ShotManage.shot.power = 10;
-				ShotManage.Add(ref (ShotManage.shot));
+				ShotManage.Add(ref ShotManage.shot);
 
 				animationPlayer.Jump(Anm[(int)Boss3_ANM.KICK]);
 				state = ENEMY_STATE.KICK;

@@ -168,7 +168,7 @@ namespace Gauntlet
                 ShotManage.Add(ref ShotManage.shot);
 
                 //アニメーション遷移
-                animationPlayer.Jump(Anm[2+punch_rl]);
+                animationPlayer.Jump(Anm[(int)ENEMY_ANM.PUNCH+punch_rl]);
 
                 state = ENEMY_STATE.PUNCH;
                 punch_rl ^= 0x1;
@@ -370,24 +370,24 @@ namespace Gauntlet
         }
 
         //攻撃毎にダメージ
-        public void GetDamage(Enemy shot)
+        public void GetDamage(Enemy futtobi_enemy)
         {
             if (state == ENEMY_STATE.TSUKAMARE) return;
             if (state == ENEMY_STATE.DAMAGE_FUTTOBI) return;
             if (life == 0) return;
 
-            this.rot.Y = shot.rot.Y;
+            this.rot.Y = futtobi_enemy.rot.Y;
             int old = life;
             life -= 50;
             if (life < 0) life = 0;
             SetMeter(life, old);
 
             state = ENEMY_STATE.DAMAGE_FUTTOBI;
-            this.vpos = shot.vpos;
+            this.vpos = futtobi_enemy.vpos;
             vpos.Y = 0.12f;
             animationPlayer.Jump(Anm[(int)ENEMY_ANM.DAMAGE_BIG]);
             MyGame.PlaySE1("naguru");
-            ParticleManage.AddExplosion(new Vector3(this.pos.X, shot.pos.Y, this.pos.Z));
+            ParticleManage.AddExplosion(new Vector3(this.pos.X, futtobi_enemy.pos.Y, this.pos.Z));
         }
 
         public override void GetDamage(Shot shot)
@@ -455,10 +455,10 @@ namespace Gauntlet
                 
                 foreach (Effect effect in meshes.Effects)
                 {
-                    Vector3 pointLightPosition = MainGame.Hero.pos;
+                    Vector3 interest = MainGame.Hero.pos;
                     effect.CurrentTechnique = effect.Techniques["SkinnedModelTechnique"];
 
-                    effect.Parameters["Interest"].SetValue(pointLightPosition);
+                    effect.Parameters["Interest"].SetValue(interest);
                     effect.Parameters["BoneRotations"].SetValue(bone);
                     effect.Parameters["BoneTranslations"].SetValue(traslations);
                     effect.Parameters["World"].SetValue(WorldMat);

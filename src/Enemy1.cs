@@ -71,11 +71,11 @@ namespace Gauntlet
 		private void Walk()
 		{
 			Vector3 vhero=new Vector3(0,0,0);
-			Vector3 dir=new Vector3(0,0,0);
+			Vector3 target=new Vector3(0,0,0);
 			Vector3 oldpos=this.pos;
-			dir.X=MainGame.Hero.pos.X-(float)Math.Sin(MathHelper.ToRadians(this.id*10))*0.7f;
-			dir.Z=MainGame.Hero.pos.Z+(float)Math.Cos(MathHelper.ToRadians(this.id*10))*0.7f;
-			vhero=dir-this.pos;
+			target.X=MainGame.Hero.pos.X-(float)Math.Sin(MathHelper.ToRadians(this.id*10))*0.7f;
+			target.Z=MainGame.Hero.pos.Z+(float)Math.Cos(MathHelper.ToRadians(this.id*10))*0.7f;
+			vhero=target-this.pos;
 			vhero.Y=0;
 			vhero.Normalize();
 			vhero/=50.0f;
@@ -295,8 +295,8 @@ namespace Gauntlet
 				return;
 			}
 
-			Quaternion[] rot=animationPlayer.GetSkinRotations();
-			Vector3[] tra=animationPlayer.GetSkinTraslations();
+			Quaternion[] srots=animationPlayer.GetSkinRotations();
+			Vector3[] stras=animationPlayer.GetSkinTraslations();
 
 			Matrix world=Matrix.CreateRotationY(this.rot.Y+MathHelper.ToRadians(270.0f))*Matrix.CreateTranslation(new Vector3(pos.X,pos.Y,pos.Z));
 			Matrix view=MyGame.view;
@@ -305,8 +305,8 @@ namespace Gauntlet
 					Vector3 interest=MainGame.Hero.pos;
 					effect.CurrentTechnique = effect.Techniques["SkinnedModelTechnique"];
 					effect.Parameters["Interest"].SetValue(interest);
-					effect.Parameters["BoneRotations"].SetValue(rot);
-					effect.Parameters["BoneTranslations"].SetValue(tra);
+					effect.Parameters["BoneRotations"].SetValue(srots);
+					effect.Parameters["BoneTranslations"].SetValue(stras);
 					effect.Parameters["World"].SetValue(world);
 					effect.Parameters["View"].SetValue(view);
 					effect.Parameters["Projection"].SetValue(MyGame.projection);

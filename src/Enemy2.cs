@@ -19,8 +19,7 @@ namespace Gauntlet
             }
             // Create an animation player, and start decoding an animation clip.
             animationPlayer = new AnimationPlayer(skinningData, true);
-            AnimationClip clip;
-            clip = skinningData.AnimationClips["Take 001"];
+            AnimationClip clip = skinningData.AnimationClips["Take 001"];
             animationPlayer.StartClip(clip);
             animationPlayer.FirstJump(Anm[(int)ENEMY2_ANM.WALK]);
             state = ENEMY_STATE.WALK;
@@ -28,7 +27,6 @@ namespace Gauntlet
             max_life = 500;
             type = FIGURE_TYPE.ENEMY ;
             this.name = name;
-            return;
         }
         enum ENEMY2_ANM
         {
@@ -70,12 +68,11 @@ namespace Gauntlet
         void Walk()
         {
             Vector3 dir = new Vector3();
-            Vector3 dir2 = new Vector3();
+            Vector3 target = new Vector3();
             Vector3 back = pos;
-            Vector2 dir3 = new Vector2(0, 0);
-            dir2.X = Gauntlet.MainGame.Hero.pos.X - (float)Math.Sin(MathHelper.ToRadians(this.id * 10)) * 0.7f;
-            dir2.Z = Gauntlet.MainGame.Hero.pos.Z + (float)Math.Cos(MathHelper.ToRadians(this.id * 10)) * 0.7f;
-            dir = dir2 - pos;
+            target.X = MainGame.Hero.pos.X - (float)Math.Sin(MathHelper.ToRadians(this.id * 10)) * 0.7f;
+            target.Z = MainGame.Hero.pos.Z + (float)Math.Cos(MathHelper.ToRadians(this.id * 10)) * 0.7f;
+            dir = target - pos;
             dir.Y = 0.0f;
             dir.Normalize();
             dir /= 50.0f;
@@ -85,22 +82,21 @@ namespace Gauntlet
             }
             pos = pos + dir;
             Vector3 nml;
-            float a;
-            a = MapManage.HeightCheck(pos, out nml);
+            float height = MapManage.HeightCheck(pos, out nml);
 
-            if (Math.Abs(a - pos.Y) > 0.2f)
+            if (Math.Abs(height - pos.Y) > 0.2f)
             {
                 pos = back;
-                a = MapManage.HeightCheck(pos, out nml);
-                pos.Y = a;
+                height = MapManage.HeightCheck(pos, out nml);
+                pos.Y = height;
             }
             else
             {
-                pos.Y = a;
+                pos.Y = height;
             }
             TurnToHero();
             Vector3 dif = pos - MainGame.Hero.pos;
-            if (a + 0.1f > pos.Y && Gauntlet.MyGame.rand.Next(1000) < 9 && dif.Length() < 2)
+            if (height + 0.1f > pos.Y && MyGame.rand.Next(1000) < 9 && dif.Length() < 2)
             {
                 ShotManage.shot.pos = pos + new Vector3(0, 0.7f, 0);
                 ShotManage.shot.shot_type = Shot.SHOT_TYPE.SMALL;
@@ -123,7 +119,7 @@ namespace Gauntlet
                 punch_rl ^= 1;
                 return;
             }
-            if (a + 0.1f > pos.Y && Gauntlet.MyGame.rand.Next(1000) < 3 && dif.Length() < 2)
+            if (height + 0.1f > pos.Y && MyGame.rand.Next(1000) < 3 && dif.Length() < 2)
             {
                 ShotManage.shot.pos = pos + new Vector3(0, 0.2f, 0);
                 ShotManage.shot.shot_type = Shot.SHOT_TYPE.BIG;
@@ -144,13 +140,11 @@ namespace Gauntlet
                 this.state = ENEMY_STATE.KICK;
                 return;
             }
-            return;
         }
         void TurnToHero()
         {
-            Vector3 dir = pos - Gauntlet.MainGame.Hero.pos;
-            rot.Y = (float)Math.Atan2((double)dir.X, (double)dir.Z) + MathHelper.ToRadians(0 - 90);
-            return;
+            Vector3 dir = pos - MainGame.Hero.pos;
+            rot.Y = (float)Math.Atan2(dir.X, dir.Z) + MathHelper.ToRadians(-90);
         }
         bool Punch()
         {
@@ -158,7 +152,6 @@ namespace Gauntlet
         }
         void Jump()
         {
-            ;
         }
 
         public override void Update(GameTime gameTime)
@@ -201,10 +194,9 @@ namespace Gauntlet
                     vpos.Y -= 0.005f;
                     pos += vpos;
                     {
-                        float a;
                         Vector3 nml;
-                        a = MapManage.HeightCheck(pos, out nml);
-                        if (pos.Y < a) pos.Y = a;
+                        float height = MapManage.HeightCheck(pos, out nml);
+                        if (pos.Y < height) pos.Y = height;
                     }
                     if (animationPlayer.IsEnd() == false)
                     {
@@ -217,23 +209,22 @@ namespace Gauntlet
                     vpos.Y -= 0.005f;
                     pos += vpos;
                     {
-                        float a;
                         Vector3 nml;
-                        a = MapManage.HeightCheck(pos, out nml);
+                        float height = MapManage.HeightCheck(pos, out nml);
                         int cnt = 0;
-                        while (a > pos.Y + 0.15f)
+                        while (height > pos.Y + 0.15f)
                         {
                             pos.X -= vpos.X;
                             pos.Z -= vpos.Z;
-                            a = MapManage.HeightCheck(pos, out nml);
+                            height = MapManage.HeightCheck(pos, out nml);
                             cnt++;
                             if (cnt == 200) {
                                 break ;
                             }
                         }
-                        if (pos.Y < a)
+                        if (pos.Y < height)
                         {
-                            pos.Y = a;
+                            pos.Y = height;
                             animationPlayer.Jump(Anm[(int)ENEMY2_ANM.DAMAGE_KAIFUKU]);
                             this.state = ENEMY_STATE.DAMAGE_KAIFUKU;
                         }
@@ -256,18 +247,16 @@ namespace Gauntlet
                     delete_flag = true;
                     break;
             }
-            return;
         }
         public override void SetMeter(int life, int old_life)
         {
-            Gauntlet.MainGame.enemy_meter.name = name;
-            Gauntlet.MainGame.enemy_meter.face_tex = Program.game.Content.Load<Texture2D>(@"texture\enemyface2");
+            MainGame.enemy_meter.name = name;
+            MainGame.enemy_meter.face_tex = Program.game.Content.Load<Texture2D>(@"texture\enemyface2");
 
-            Gauntlet.MainGame.enemy_meter.meter_max = max_life;
-            Gauntlet.MainGame.enemy_meter.meter_length = life;
-            Gauntlet.MainGame.enemy_meter.meter_length_old = old_life;
-            Gauntlet.MainGame.enemy_meter.display_time = 180;
-            return;
+            MainGame.enemy_meter.meter_max = max_life;
+            MainGame.enemy_meter.meter_length = life;
+            MainGame.enemy_meter.meter_length_old = old_life;
+            MainGame.enemy_meter.display_time = 180;
         }
         public override void GetDamage(Shot shot)
         {
@@ -283,7 +272,7 @@ namespace Gauntlet
             {
                 return;
             }
-            rot.Y = Gauntlet.MainGame.Hero.rot.Y + MathHelper.ToRadians(180);
+            rot.Y = MainGame.Hero.rot.Y + MathHelper.ToRadians(180);
             {
                 int old = life;
                 life -= shot.power;
@@ -320,11 +309,10 @@ namespace Gauntlet
                 MyGame.PlaySE1("naguru");
                 ParticleManage.AddExplosion(shot.pos);
             }
-            return;
         }
         public override void Draw()
         {
-            if ((Gauntlet.MyGame.VBlankCnt / 2 % 2) == 0 && life == 0 && state == ENEMY_STATE.DAMAGE_KAIFUKU)
+            if ((MyGame.VBlankCnt / 2 % 2) == 0 && life == 0 && state == ENEMY_STATE.DAMAGE_KAIFUKU)
             {
                 return;
             }
@@ -342,10 +330,9 @@ namespace Gauntlet
             {
                 foreach (Effect effect in mesh.Effects)
                 {
-                    Vector3 inter;
-                    inter = Gauntlet.MainGame.Hero.pos;
+                    Vector3 interest = MainGame.Hero.pos;
                     effect.CurrentTechnique = effect.Techniques["SkinnedModelTechnique"];
-                    effect.Parameters["Interest"].SetValue(inter);
+                    effect.Parameters["Interest"].SetValue(interest);
                     effect.Parameters["BoneRotations"].SetValue(skinnedBoneRotation);
                     effect.Parameters["BoneTranslations"].SetValue(skinnedBoneTranslations);
                     effect.Parameters["World"].SetValue(world);
@@ -370,7 +357,6 @@ namespace Gauntlet
                 }
                 mesh.Draw();
             }
-            return;
         }
         public override void DrawShadow(int mode)
         {
@@ -396,7 +382,6 @@ namespace Gauntlet
                 }
                 mesh.Draw();
             }
-            return;
         }
         public override void DrawDepth()
         {
@@ -414,10 +399,6 @@ namespace Gauntlet
             {
                 foreach (Effect effect in mesh.Effects)
                 {
-                    float eye_dir = (MyGame.cameraRotation + MyGame.cameraArc);
-                    Matrix dir = Matrix.CreateRotationY(MathHelper.ToRadians(eye_dir));
-                    Vector3 vlight = MyGame.lightPosition - pos;
-                    vlight.Normalize();
                     effect.CurrentTechnique = effect.Techniques["SkinnedModelDepthTechnique"];
                     effect.Parameters["BoneRotations"].SetValue(skinnedBoneRotation);
                     effect.Parameters["BoneTranslations"].SetValue(skinnedBoneTranslations);
@@ -428,7 +409,6 @@ namespace Gauntlet
                 }
                 mesh.Draw();
             }
-            return;
         }
     }
 }

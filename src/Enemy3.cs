@@ -86,13 +86,13 @@ namespace Gauntlet
         {
             //ID毎に１０度ずつずらした位置を目標にする
             Vector3 v = new Vector3();
-            Vector3 v0 = new Vector3();
-            Vector3 int_old_pos = pos;
+            Vector3 target = new Vector3();
+            Vector3 old_pos = pos;
 
-            v0.X = MainGame.Hero.pos.X - (float)Math.Sin(MathHelper.ToRadians(id * 10)) * 0.7f;
-            v0.Z = MainGame.Hero.pos.Z + (float)Math.Cos(MathHelper.ToRadians(id * 10)) * 0.7f;
+            target.X = MainGame.Hero.pos.X - (float)Math.Sin(MathHelper.ToRadians(id * 10)) * 0.7f;
+            target.Z = MainGame.Hero.pos.Z + (float)Math.Cos(MathHelper.ToRadians(id * 10)) * 0.7f;
 
-            v = v0 - pos;
+            v = target - pos;
             v.Y = 0.0f;
             v.Normalize();
             v /= 50.0f;
@@ -108,7 +108,7 @@ namespace Gauntlet
             float hd = MapManage.HeightCheck(pos, out normal);
             if (Math.Abs(hd - pos.Y) > 0.2f)
             {
-                pos = int_old_pos;
+                pos = old_pos;
                 hd = MapManage.HeightCheck(pos, out normal);
                 pos.Y = hd;
             }
@@ -140,7 +140,7 @@ namespace Gauntlet
 
                 ShotManage.Add(ref ShotManage.shot);
 
-                animationPlayer.Jump(Anm[2 + punch_rl]);
+                animationPlayer.Jump(Anm[(int)ENEMY3_ANM.PUNCH + punch_rl]);
                 state = ENEMY_STATE.PUNCH;
                 punch_rl ^= 1;
                 return;

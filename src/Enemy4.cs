@@ -70,28 +70,27 @@ namespace Gauntlet
 
         void Walk()
         {
-            Vector3 tmpv = new Vector3();
-            Vector3 tmp = new Vector3();
+            Vector3 advance = new Vector3();
+            Vector3 target = new Vector3();
             Vector3 old_pos = pos;
 
-            tmp.X = MainGame.Hero.pos.X - (float)Math.Sin(MathHelper.ToRadians(id * 10)) * 0.7f;
-           tmp.Z = MainGame.Hero.pos.Z + (float)Math.Cos(MathHelper.ToRadians(id * 10)) * 0.7f;
-            tmpv = tmp - pos;
-            tmpv.Y = 0;
-            tmpv.Normalize();
-            tmpv = tmpv / 50;
+            target.X = MainGame.Hero.pos.X - (float)Math.Sin(MathHelper.ToRadians(id * 10)) * 0.7f;
+           target.Z = MainGame.Hero.pos.Z + (float)Math.Cos(MathHelper.ToRadians(id * 10)) * 0.7f;
+            advance = target - pos;
+            advance.Y = 0;
+            advance.Normalize();
+            advance = advance / 50;
 
             if (MyGame.VBlankCnt / 120 % 8 > 6)
             {
-                tmpv *= -1;
+                advance *= -1;
             }
 
 
-            pos += tmpv;
+            pos += advance;
 
             Vector3 nor;
-            float height = 1;
-            height = MapManage.HeightCheck(pos, out nor);
+            float height = MapManage.HeightCheck(pos, out nor);
 
             if (Math.Abs(height - pos.Y) > 0.2f)
             {
@@ -457,12 +456,6 @@ ShotManage.shot.power = 10;
             {
                 foreach (Effect effect in mesh.Effects)
                 {
-                    float rot = MyGame.cameraRotation + MyGame.cameraArc;
-                    Matrix lightRotation = Matrix.CreateRotationY(MathHelper.ToRadians(rot));
-
-
-                    Vector3 fworld = MyGame.lightPosition - pos;
-                    fworld.Normalize();
                     effect.CurrentTechnique = effect.Techniques["SkinnedModelDepthTechnique"];
                     effect.Parameters["BoneRotations"].SetValue(skinRotations);
                     effect.Parameters["BoneTranslations"].SetValue(skinTraslations);

@@ -128,8 +128,8 @@ namespace Gauntlet
             Vector3 vel = new Vector3();
             Vector3 convel= new Vector3();
             Vector2 dir = new Vector2(0, 0);
-            dir.X = CController.key[CController.mainpad].Analog[0];
-            dir.Y = CController.key[CController.mainpad].Analog[1];
+            dir.X = CController.key[CController.mainpad].Analog[(int)CTRL_ANALOG.LX];
+            dir.Y = CController.key[CController.mainpad].Analog[(int)CTRL_ANALOG.LY];
 
             //ダッシュボタン
             float a = 1;
@@ -891,17 +891,14 @@ namespace Gauntlet
                 Matrix.CreateTranslation(new Vector3(pos.X, pos.Y, pos.Z));
 
 
-            Matrix cwvp = MyGame.view;
+            Matrix view = MyGame.view;
 
 
 
-            foreach (var i in model.Meshes)
+            foreach (var mesh in model.Meshes)
             {
-                foreach (Effect effect in i.Effects)
+                foreach (Effect effect in mesh.Effects)
                 {
-                    float f = MyGame.cameraRotation + MyGame.cameraArc;
-                    var rot = Matrix.CreateRotationY(MathHelper.ToRadians(f));
-
                     //プレイヤーの位置を取る
                     Vector3 interestPos = MainGame.Hero.pos;
                     
@@ -917,7 +914,7 @@ namespace Gauntlet
                     effect.Parameters["BoneRotations"].SetValue(skinRot);
                     effect.Parameters["BoneTranslations"].SetValue(skinTra);
                     effect.Parameters["World"].SetValue(world);
-                    effect.Parameters["View"].SetValue(cwvp);
+                    effect.Parameters["View"].SetValue(view);
                     effect.Parameters["Projection"].SetValue(MyGame.projection);
                     effect.Parameters["LightPosition"].SetValue(MyGame.lightPosition);
                     effect.Parameters["NormalMap"].SetValue(normal_tex);
@@ -935,7 +932,7 @@ namespace Gauntlet
                     effect.Parameters["ShadowProjection3"].SetValue(MyGame.ShadowProjections[2]);
 
                 }
-                i.Draw();
+                mesh.Draw();
 
 
 
@@ -958,9 +955,9 @@ namespace Gauntlet
 
 
 
-            foreach (var i in model.Meshes)
+            foreach (var mesh in model.Meshes)
             {
-                foreach (Effect effect in i.Effects)
+                foreach (Effect effect in mesh.Effects)
                 {
                     effect.CurrentTechnique = effect.Techniques["SkinnedModelDepthTechnique"];
 
@@ -974,7 +971,7 @@ namespace Gauntlet
 
 
                 }
-                i.Draw();
+                mesh.Draw();
 
 
 
@@ -991,34 +988,27 @@ namespace Gauntlet
             Matrix world = Matrix.CreateRotationY(rot.Y + MathHelper.ToRadians(270)) * Matrix.CreateFromQuaternion(up_dir) *
                 Matrix.CreateTranslation(new Vector3(pos.X, pos.Y, pos.Z));
 
-            Matrix cwvp = MyGame.view;
+            Matrix view = MyGame.view;
 
 
 
-            foreach (var i in model.Meshes)
+            foreach (var mesh in model.Meshes)
             {
-                foreach (Effect effect in i.Effects)
+                foreach (Effect effect in mesh.Effects)
                 {
-                    float f = MyGame.cameraRotation + MyGame.cameraArc;
-                    var rot = Matrix.CreateRotationY(MathHelper.ToRadians(f));
-
-                    Vector3 direction = MyGame.lightPosition - pos;
-                    direction.Normalize();
-
-
                     effect.CurrentTechnique = effect.Techniques["SkinnedModelDepthTechnique"];
 
 
                     effect.Parameters["BoneRotations"].SetValue(skinRot);
                     effect.Parameters["BoneTranslations"].SetValue(skinTra);
                     effect.Parameters["World"].SetValue(world);
-                    effect.Parameters["View"].SetValue(cwvp);
+                    effect.Parameters["View"].SetValue(view);
                     effect.Parameters["Projection"].SetValue(MyGame.projection);
                     effect.Parameters["LightPosition"].SetValue(MyGame.lightPosition);
 
 
                 }
-                i.Draw();
+                mesh.Draw();
 
 
 

@@ -306,7 +306,6 @@ namespace Gauntlet
                     // 影
                     foreach (var mesh in this.model.Meshes)
                     {
-                        Vector3 dist = mesh.BoundingSphere.Center - MainGame.Hero.pos;
                         foreach (var effect in mesh.Effects)
                         {
 
