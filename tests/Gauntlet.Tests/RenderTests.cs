@@ -1,5 +1,5 @@
 /*
- * Jobs 11 and 12 on stage 1 (map 3): particles from hits, the special and the stage's emitters; the shadow maps,
+ * Effects and rendering on stage 1 (map 3): particles from hits, the special and the stage's emitters; the shadow maps,
  * scene target, bloom chain and tone map with fade as they reach the screen; and ParticleManage's pool.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * A stage (jobs 5-9): the start picture and music, the hero's moves and the camera, attacks on
+ * A stage: the start picture and music, the hero's moves and the camera, attacks on
  * enemies, grabbing and throwing, enemies hurting the hero, barrels, defeats and the boss; then
  * the hit checks of ShotManage and the figure list of FigureManage that these rest on.
  */
