@@ -33,11 +33,11 @@ namespace Gauntlet
                 case CREDIT_STATE.MAIN:
                     if ((CController.key[CController.mainpad].Just & 0x3010u) != 0)
                     {
-                        int tempi = MainGame.stage_num;
+                        int old_stage_num = MainGame.stage_num;
                         MyGame.soundBank.PlayCue("start_pushed");
                         MyGame.MainSeq = new TitleGame();
                         MyGame.MainSeq.LoadContents();
-                        if (tempi != 7)
+                        if (old_stage_num != 7)
                             ((TitleGame)MyGame.MainSeq).state = TITLE_STATE.PUSH_START;
                         else
                             MyGame.StopBGM();

@@ -132,14 +132,14 @@ namespace Gauntlet
             dir.Y = CController.key[CController.mainpad].Analog[(int)CTRL_ANALOG.LY];
 
             //ダッシュボタン
-            float a = 1;
+            float speed = 1;
             if ((CController.key[CController.mainpad].Button & 64)!=0 &&
                 state != HERO_STATE.TSUKAMI_STOP && state != HERO_STATE.TSUKAMI_WALK)
             {
-                a = 1.3f;
+                speed = 1.3f;
             }
 
-            dir = dir * a;
+            dir = dir * speed;
 
             float f = dir.Length();
 
