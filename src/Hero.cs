@@ -111,7 +111,7 @@ namespace Gauntlet
             animationPlayer.StartClip(clip);
             animationPlayer.FirstJump(Anm[(int)HERO_ANM.DEFAULT]);
 
-            sword_model = Program.game.Content.Load<Model>("fbx\\\\taru_nm");
+            sword_model = Program.game.Content.Load<Model>("fbx\\taru_nm");
 
             rot.Y = MathHelper.ToRadians(-90);
 

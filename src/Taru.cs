@@ -62,7 +62,7 @@ namespace Gauntlet
 
         // コンストラクタ
         public Taru(Vector3 pos)
-            : base("fbx\\\\taru_nm", pos, 0)
+            : base("fbx\\taru_nm", pos, 0)
         {
             // Lighting values that Draw never sets are written once here into the intact model's
             // effects; Draw sets only the matrices, positions and shadow maps each frame.
@@ -82,7 +82,7 @@ namespace Gauntlet
 
             // ポリゴンのモデル
             anm_model = Program.game.Content.Load<Model>(
-				"fbx\\\\tarubroken");
+				"fbx\\tarubroken");
 
             // The broken model must carry SkinningData in its Tag, because the animation player
             // and the bone arrays in Draw depend on it; without it the barrel fails when it is
